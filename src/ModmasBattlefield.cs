@@ -36,6 +36,7 @@ public class ModmasBattlefield : MonoBehaviour
             {
                 hasDied = true;
                 DisableArena();
+                return;
             }
             else
             {

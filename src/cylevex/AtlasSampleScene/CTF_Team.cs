@@ -1,0 +1,7 @@
+namespace cylevex.AtlasSampleScene;
+
+public enum CTF_Team
+{
+    Red,
+    Blue
+}
