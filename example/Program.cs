@@ -160,7 +160,7 @@ public static class Program
         Func<string, float, float, Transform> volume = (name, x, z) =>
         {
             var t = new GameObject(name).transform;
-            t.position = new Vector3(x, 1f, z);
+            t.position = new Vector3(x, 0f, z);
             t.localScale = new Vector3(4f, 1f, 4f);
             return t;
         };
@@ -237,7 +237,7 @@ public static class Program
         GM.CurrentPlayerBody.Health = 0f;
         Engine.Run(2f);
         printTeams();
-        Console.WriteLine($"Player died: {UnityEngine.Object.FindObjectsOfType<Sosig>().Length} sosigs remain, the civvies among them");
+        Console.WriteLine($"Player died: {UnityEngine.Object.FindObjectsOfType<Sosig>().Count(s => s.IFF != -1)} battlefield sosigs remain, {civvies.Count(c => c.mySos)} civvies walk on");
         press();
         civvieManager.gameObject.SetActive(false);
         Engine.Frame();

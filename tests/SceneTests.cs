@@ -21,6 +21,25 @@ public abstract class SceneTest
     {
         Engine.Reset();
     }
+
+    /// <summary>
+    /// A volume of scale (4, 1, 4) on the floor.
+    /// </summary>
+    protected static Transform Volume(float x, float z)
+    {
+        var t = new GameObject("Volume").transform;
+        t.position = new Vector3(x, 0f, z);
+        t.localScale = new Vector3(4f, 1f, 4f);
+        return t;
+    }
+
+    /// <summary>
+    /// True when the point lies on the floor within reach of the volume's centre on x and z.
+    /// </summary>
+    protected static bool OnFloorIn(Vector3 point, Transform volume, float reach)
+    {
+        return point.y == 0f && Math.Abs(point.x - volume.position.x) <= reach && Math.Abs(point.z - volume.position.z) <= reach;
+    }
 }
 
 public class PluginAndPATests : SceneTest
