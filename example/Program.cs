@@ -71,11 +71,11 @@ public static class Program
         red.gameObject.AddComponent<Collider>();
         blue.gameObject.AddComponent<Collider>();
         Engine.Frame();
-        foreach (var (flag, x) in new[] { (red, 40f), (blue, 40f) })
+        foreach (var flag in new[] { red, blue })
         {
-            flag.transform.position = new Vector3(x, 0f, 0f);
+            flag.transform.position = new Vector3(40f, 0f, 0f);
             Engine.Frame();
-            Console.WriteLine($"{flag.name} carried to x={x}: Red {manager.RedScore}, Blue {manager.BlueScore}; flag now at {flag.transform.position}");
+            Console.WriteLine($"{flag.name} carried into the Blue zone: Red {manager.RedScore}, Blue {manager.BlueScore}; flag now at {flag.transform.position}");
         }
     }
 
