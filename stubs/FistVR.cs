@@ -73,7 +73,7 @@ namespace FistVR
         {
             var box = new GameObject("CartridgeBox " + type);
             box.SetActive(false);
-            box.AddComponent<CartridgeBox>().RoundType = type;
+            box.AddComponent<CartridgeBox>();
             return box;
         }
     }
