@@ -51,7 +51,7 @@ public class ModmasBattlefield : MonoBehaviour
             SpawnTeam(teams[teamindex]);
             // Dead sosigs are cleared after 4 seconds and removed from the list, so they stop
             // counting toward maxSosigs.
-            for (int i = 0; i < teams[teamindex].spawnedSosigs.Count; i++)
+            for (int i = teams[teamindex].spawnedSosigs.Count - 1; i >= 0; i--)
             {
                 if (teams[teamindex].spawnedSosigs[i].BodyState == FistVR.Sosig.SosigBodyState.Dead)
                 {
@@ -68,10 +68,10 @@ public class ModmasBattlefield : MonoBehaviour
     protected void SpawnTeam(ModmasBattlefieldTeam team)
     {
         playerPos = FistVR.GM.CurrentPlayerRoot.position - Vector3.down;
-        // A team spawns only while its count is at most maxSosigs, and at most once every
+        // A team spawns only while its count is below maxSosigs, and at most once every
         // SpawnDelay seconds. Example: with a delay of 1, each team gains at most one sosig per
         // second.
-        if (team.spawnedSosigs.Count <= team.maxSosigs && team.spawnTimer <= Time.time)
+        if (team.spawnedSosigs.Count < team.maxSosigs && team.spawnTimer <= Time.time)
         {
             SpawnSosig(team.spawnPoints.GetRandom(), team.sosigID.GetRandom(), team);
             team.spawnTimer = SpawnDelay + Time.time;
@@ -186,14 +186,15 @@ public class ModmasBattlefield : MonoBehaviour
     }
 
     /// <summary>
-    /// The half-size is localScale times lossyScale. Example: localScale 4 under an unscaled parent
-    /// gives lossyScale 4, so offsets reach ±8 along the volume's own axes.
+    /// The half-size is half the lossyScale, the world size of the volume's unit cube. Example:
+    /// localScale 4 under an unscaled parent gives lossyScale 4, so offsets reach ±2 along the
+    /// volume's own axes.
     /// </summary>
     public static Vector3 RandomNavPointInVolume(Transform volume)
     {
         Vector3 center = volume.position;
 
-        Vector3 halfSize = (volume.localScale * 0.5f);
+        Vector3 halfSize = (Vector3.one * 0.5f);
 
         Vector3 scaledHalf = Vector3.Scale(halfSize, volume.lossyScale);
 
@@ -206,9 +207,8 @@ public class ModmasBattlefield : MonoBehaviour
 
     public static Vector3 GetClosestValidDownPoint(Vector3 point)
     {
-        Physics.Raycast(point, Vector3.down, out var hit);
-
-        point = hit.point;
+        if (Physics.Raycast(point, Vector3.down, out var hit))
+            point = hit.point;
 
         point = GetValidNavPosition(point, 2f);
 

@@ -155,14 +155,14 @@ public class ModmasCivvieManager : MonoBehaviour
     }
 
     /// <summary>
-    /// The half-size is localScale times lossyScale. Example: localScale 4 under an unscaled parent
-    /// reaches ±8 along each axis.
+    /// The half-size is half the lossyScale, the world size of the volume's unit cube that the gizmo
+    /// draws. Example: localScale 4 under an unscaled parent reaches ±2 along each axis.
     /// </summary>
     Vector3 RandomPositionInVolume(Transform volume)
     {
         Vector3 center = volume.position;
 
-        Vector3 halfSize = (volume.localScale * 0.5f);
+        Vector3 halfSize = (Vector3.one * 0.5f);
 
         Vector3 scaledHalf = Vector3.Scale(halfSize, volume.lossyScale);
 

@@ -72,8 +72,9 @@ public class ModmasHintBoard : MonoBehaviour
     {
         for (int i = 0; i < giftHintObjects.Length; i++)
         {
-            // bool.Parse accepts only true or false text, ignoring case, and throws otherwise.
-            isgiftfound[i] = bool.Parse(myDic.GetValue(i.ToString()));
+            // A missing entry counts as not found. bool.Parse accepts only true or false text,
+            // ignoring case, and throws otherwise.
+            isgiftfound[i] = bool.Parse(myDic.GetValue(i.ToString()) ?? false.ToString());
         }
     }
 

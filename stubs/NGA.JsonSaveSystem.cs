@@ -34,9 +34,12 @@ namespace NGA.JsonSaveSystem
             entries.Add(key, value);
         }
 
+        /// <summary>
+        /// The entry's value, or null when there is none.
+        /// </summary>
         public string GetValue(string key)
         {
-            return entries[key];
+            return entries.TryGetValue(key, out string value) ? value : null;
         }
 
         public void InsertOrUpdateEntry(string key, string value)

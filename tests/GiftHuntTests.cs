@@ -103,6 +103,19 @@ public class GiftHuntTests : SceneTest
     }
 
     [Fact]
+    public void ABoardStartedOverASaveWithFewerEntriesCountsTheMissingOnesNotFound()
+    {
+        Directory.CreateDirectory(folder);
+        File.WriteAllText(Path.Combine(folder, "hintboard_save.json"), "{\"0\":\"True\"}");
+        var board = Board();
+        Engine.Frame();
+        Assert.Equal(new[] { true, false, false }, Shown);
+
+        board.MakeGiftFound(2);
+        Assert.Equal("{\"0\":\"True\",\"1\":\"False\",\"2\":\"True\"}", Saved);
+    }
+
+    [Fact]
     public void TheAmmoBoxSpawnerPlacesOneConfiguredBoxAtItsPlaceAboutThreeSecondsIn()
     {
         Engine.Load<Modmas26AmmoBoxSpawner>("Spawner", new Vector3(1f, 0f, 2f), a =>

@@ -55,20 +55,20 @@ public class BattlefieldTests : SosigTest
             var sosig = Assert.Single(Live(team.sosigIFF));
             Assert.True(OnFloorIn(sosig.transform.position, team.spawnPoints[0], 2f));
             Assert.Equal(Sosig.SosigOrder.Assault, sosig.CurrentOrder);
-            Assert.True(OnFloorIn(sosig.TargetPoint, assault, 8f));
+            Assert.True(OnFloorIn(sosig.TargetPoint, assault, 2f));
             Assert.Equal(team.speechSetOverride, sosig.Speech);
         }
     }
 
     [Fact]
-    public void ATeamSpawnsOnceASpawnDelayWhileItsCountIsAtMostMaxSosigs()
+    public void ATeamSpawnsOnceASpawnDelayWhileItsCountIsBelowMaxSosigs()
     {
         Engine.Run(0.9f);
         Assert.Equal((1, 1), (Live(1).Length, Live(2).Length));
         Engine.Run(0.2f);
         Assert.Equal((2, 2), (Live(1).Length, Live(2).Length));
         Engine.Run(5f);
-        Assert.Equal((3, 3), (Live(1).Length, Live(2).Length));
+        Assert.Equal((2, 2), (Live(1).Length, Live(2).Length));
     }
 
     [Fact]
@@ -79,7 +79,7 @@ public class BattlefieldTests : SosigTest
         dead.BodyState = Sosig.SosigBodyState.Dead;
         Engine.Run(1.1f);
         Assert.DoesNotContain(dead, teams[0].spawnedSosigs);
-        Assert.Equal(3, teams[0].spawnedSosigs.Count);
+        Assert.Equal(2, teams[0].spawnedSosigs.Count);
         Assert.True(dead);
         Engine.Run(3f);
         Assert.False(dead);
@@ -111,9 +111,9 @@ public class BattlefieldTests : SosigTest
         var volume = Volume(10f, 20f);
         volume.localScale = new Vector3(1f, 1f, 4f);
         volume.rotation = Quaternion.Euler(new Vector3(0f, 90f, 0f));
-        var point = ModmasBattlefield.RandomNavPointInVolume(volume);
-        Assert.Equal((true, true, true), (point.x >= 2f && point.x <= 18f, point.y >= -0.5f && point.y <= 0.5f, point.z >= 19.5f && point.z <= 20.5f));
-        Assert.Equal(0f, ModmasBattlefield.GetValidNavPosition(point, 2f).y);
+        var points = Enumerable.Range(0, 20).Select(_ => ModmasBattlefield.RandomNavPointInVolume(volume)).ToList();
+        Assert.All(points, point => Assert.Equal((true, true, true), (point.x >= 8f && point.x <= 12f, point.y >= -0.5f && point.y <= 0.5f, point.z >= 19.5f && point.z <= 20.5f)));
+        Assert.Equal(0f, ModmasBattlefield.GetValidNavPosition(points[0], 2f).y);
 
         Assert.Equal(7f, ModmasBattlefield.GetValidNavPosition(new Vector3(1f, 7f, 2f), 5f).y);
         Assert.Equal((3f, 0f, 4f), Tuple(ModmasBattlefield.GetClosestValidDownPoint(new Vector3(3f, 40f, 4f))));
@@ -159,9 +159,9 @@ public class CivvieTests : SosigTest
         Assert.Equal(civvies.Select(c => c.mySos), sosigs);
         foreach (var sosig in sosigs)
         {
-            Assert.True(OnFloorIn(sosig.transform.position, spawn, 8f));
+            Assert.True(OnFloorIn(sosig.transform.position, spawn, 2f));
             Assert.Equal(3, sosig.PathPositions.Count);
-            Assert.All(sosig.PathPositions, p => Assert.True(OnFloorIn(p, wander, 8f)));
+            Assert.All(sosig.PathPositions, p => Assert.True(OnFloorIn(p, wander, 2f)));
             Assert.Equal((Sosig.SosigOrder.PathTo, Sosig.SosigMoveSpeed.Walking), (sosig.CurrentOrder, sosig.PathSpeed));
             Assert.Equal(ObstacleAvoidanceType.LowQualityObstacleAvoidance, sosig.GetComponent<NavMeshAgent>().obstacleAvoidanceType);
             Assert.True(sosig.IgnoresNeedForWeapons);
