@@ -170,9 +170,8 @@ public class ModmasBattlefield : MonoBehaviour
     /// Picks a random point in the transform's x/z footprint, 1.7 units up, snapped to the navmesh
     /// within 2. Example: localScale (4,1,6) gives offsets within ±2 on x and ±3 on z.
     /// </summary>
-    Vector3 GetSpawnPositionInArea(Transform transform)
+    Vector3 GetSpawnPositionInArea(Transform spawnVolume)
     {
-        var spawnVolume = transform;
         var position = spawnVolume.position + (Vector3.up * 1.7f);
 
         var volumeSizeHalved = spawnVolume.localScale / 2f;

@@ -139,9 +139,8 @@ public class ModmasCivvieManager : MonoBehaviour
             sos.mySos.Speak_State(sos.speechSetOverride.OnWander);
         }
     }
-    Vector3 GetSpawnPositionInArea(Transform transform)
+    Vector3 GetSpawnPositionInArea(Transform spawnVolume)
     {
-        var spawnVolume = transform;
         var position = spawnVolume.position + (Vector3.up * 1.7f);
 
         var volumeSizeHalved = spawnVolume.localScale / 2f;
@@ -185,8 +184,7 @@ public class ModmasCivvieManager : MonoBehaviour
         }
         else
         {
-            var a = GetValidNavPosition(point, 10f);
-            return a;
+            return GetValidNavPosition(point, 10f);
         }
     }
 

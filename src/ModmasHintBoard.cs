@@ -108,7 +108,7 @@ public class ModmasHintBoard : MonoBehaviour
         for (int i = 0; i < giftHintObjects.Length; i++)
         {
             // A hint object is active only once its gift is found.
-            giftHintObjects[i].gameObject.SetActive(isgiftfound[i]);
+            giftHintObjects[i].SetActive(isgiftfound[i]);
         }
     }
 

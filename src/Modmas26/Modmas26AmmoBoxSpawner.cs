@@ -16,13 +16,11 @@ namespace Modmas26
 
         public void SpawnBox()
         {
-            FireArmRoundType t = Type;
-            FireArmRoundClass c = Class;
             GameObject prefab = FistVR.AM.GetAmmoBox(Type);
             GameObject BoxObj = Object.Instantiate(prefab, this.transform.position, this.transform.rotation);
             CartridgeBox CBox = BoxObj.GetComponent<CartridgeBox>();
             // Reshapes the box to the configured round type and class.
-            CBox.ConfigureShapeForRoundType(t,c);
+            CBox.ConfigureShapeForRoundType(Type, Class);
         }
 
         private void Update()
