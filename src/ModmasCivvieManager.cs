@@ -119,8 +119,8 @@ public class ModmasCivvieManager : MonoBehaviour
         {
             for (int i = 0; i < pathPointsAmmount; i++)
             {
-                Transform volume2 = wanderVolumes[UnityEngine.Random.Range(0, wanderVolumes.Length)];
-                civvie.pathPositions.Add(GetClosestValidDownNavPosition(RandomPositionInVolume(volume2)));
+                Transform wanderVolume = wanderVolumes[UnityEngine.Random.Range(0, wanderVolumes.Length)];
+                civvie.pathPositions.Add(GetClosestValidDownNavPosition(RandomPositionInVolume(wanderVolume)));
                 civvie.pathRotations.Add(new Vector3(0f, UnityEngine.Random.Range(0f, 359f), 0f));
             }
         }
@@ -131,12 +131,12 @@ public class ModmasCivvieManager : MonoBehaviour
         // Gives the new sosig its first wander line without waiting for Update.
         UpdateSosig(civvie);
     }
-    private void UpdateSosig(ModmasCivvie sos)
+    private void UpdateSosig(ModmasCivvie civvie)
     {
         // Only sosigs with a speech override that are following their path speak the wander line.
-        if ((sos.mySos != null) && (sos.speechSetOverride != null) && (sos.mySos.CanSpeakState() && sos.mySos.CurrentOrder == Sosig.SosigOrder.PathTo))
+        if ((civvie.mySos != null) && (civvie.speechSetOverride != null) && (civvie.mySos.CanSpeakState() && civvie.mySos.CurrentOrder == Sosig.SosigOrder.PathTo))
         {
-            sos.mySos.Speak_State(sos.speechSetOverride.OnWander);
+            civvie.mySos.Speak_State(civvie.speechSetOverride.OnWander);
         }
     }
     Vector3 GetSpawnPositionInArea(Transform spawnVolume)

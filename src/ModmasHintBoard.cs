@@ -46,15 +46,15 @@ public class ModmasHintBoard : MonoBehaviour
     private void InitializeSaveFile()
     {
         // If there is no save file, one is written with every gift marked not found.
-        var myEntry = FileIO.ReadFile(mod_folder_name, save_file_name);
-        if (myEntry == null)
+        var saveJson = FileIO.ReadFile(mod_folder_name, save_file_name);
+        if (saveJson == null)
         {
-            myEntry = CreateDefaultSaveFile();
-            FileIO.WriteToFile(mod_folder_name, save_file_name, myEntry);
+            saveJson = CreateDefaultSaveFile();
+            FileIO.WriteToFile(mod_folder_name, save_file_name, saveJson);
         }
         else // if save file is in place
         {
-            myDic = ExtensibleDictionary.FromJson(myEntry);
+            myDic = ExtensibleDictionary.FromJson(saveJson);
         }
     }
 
